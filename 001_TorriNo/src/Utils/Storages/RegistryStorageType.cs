@@ -1,0 +1,7 @@
+  namespace TorriNo.Utils.Storages
+  {
+  public enum RegistryStorageType
+  {
+      CURRENT_USER, LOCAL_MACHINE
+  };
+  }
