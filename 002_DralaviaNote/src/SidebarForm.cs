@@ -1,0 +1,259 @@
+using System;
+using System.Drawing;
+using System.Threading.Tasks;
+using System.Windows.Forms;
+using DralaviaNote.Core;
+using DralaviaNote.Resources;
+using TorriNo.Utils.Storages;
+
+namespace DralaviaNote
+{
+    /// <summary>
+    /// The note sidebar: a tray icon and a window docked to a screen edge that edits the main note.
+    /// </summary>
+    public class SidebarForm : Form
+    {
+        private const string ConsumerKey = "dralavianote";
+        private const string ConsumerSecret = "dralavianote-secret";
+
+        private WebBrowser cBrowser;
+        private NotifyIcon cNotifyIcon;
+        private ContextMenuStrip cMenu;
+        private ToolStripMenuItem cMenuNotes;
+        private ToolStripMenuItem cMenuReconnect;
+        private ToolStripMenuItem cMenuExit;
+        private System.ComponentModel.IContainer components = null;
+
+        private readonly ThisAppStorage appStorage;
+        private readonly EvernoteManager evernoteManager;
+        private readonly NotesManager notesManager;
+        private bool placing = true;
+        private bool exiting;
+
+        /// <summary>
+        /// args: a developer token and a note store URL, or nothing for the program's own key.
+        /// </summary>
+        public SidebarForm(string[] args)
+            : base()
+        {
+            this.InitializeComponent();
+            this.appStorage = new ThisAppStorage(new RegistryStorager(Program.MyApp.AppSettings.AppNameForRegistry, RegistryStorageType.CURRENT_USER));
+            this.evernoteManager = args.Length >= 2 ? EvernoteManager.ByToken(args[0], args[1]) : EvernoteManager.ByKeyAndSecret(ConsumerKey, ConsumerSecret);
+            this.notesManager = new NotesManager(evernoteManager, appStorage, AppDomain.CurrentDomain.BaseDirectory);
+
+            this.Text = Program.MyApp.AppSettings.ApplicationName;
+            this.cNotifyIcon.Text = this.Text;
+            this.cMenuNotes.Text = translates.Notes;
+            this.cMenuReconnect.Text = translates.Reconnect;
+            this.cMenuExit.Text = translates.Exit;
+            this.SetWorking(false);
+            this.PlaceSidebar();
+        }
+
+        /// <summary>
+        /// LEFT and RIGHT take the working area's full height at that edge, NONE the stored place.
+        /// </summary>
+        internal void PlaceSidebar()
+        {
+            placing = true;
+            Screen screen = Screen.PrimaryScreen;
+            Rectangle area = screen.WorkingArea;
+            Rectangle dimension = appStorage.GetWindowDimension(screen);
+            if (appStorage.Docking == DockingType.LEFT)
+                dimension = new Rectangle(area.Left, area.Top, dimension.Width, area.Height);
+            else if (appStorage.Docking == DockingType.RIGHT)
+                dimension = new Rectangle(area.Right - dimension.Width, area.Top, dimension.Width, area.Height);
+            this.Bounds = dimension;
+            placing = false;
+        }
+
+        private void KeepDimension(object sender, EventArgs e)
+        {
+            if (!placing && this.Visible && this.WindowState == FormWindowState.Normal)
+                appStorage.SetWindowDimension(this.Bounds);
+        }
+
+        private void SetWorking(bool working)
+        {
+            this.cNotifyIcon.Icon = working ? Properties.Resources.icon_notify_progress : Properties.Resources.icon_notify;
+        }
+
+        internal async Task LoadNote()
+        {
+            SetWorking(true);
+            try
+            {
+                await evernoteManager.ConnectToEvernote();
+                string html = await notesManager.GetMainNoteHtml();
+                if (html != null)
+                    this.cBrowser.DocumentText = html;
+            }
+            catch (Exception ex)
+            {
+                Program.MyApp.ShowError(translates.ConnectionUnsuccessful, ex);
+            }
+            finally
+            {
+                SetWorking(false);
+            }
+        }
+
+        /// <summary>
+        /// Saves the loaded body's HTML; nothing while no note is loaded or the browser holds no
+        /// document.
+        /// </summary>
+        internal async Task SaveNote()
+        {
+            if (!notesManager.AreNotesLoaded || cBrowser.Document == null || cBrowser.Document.Body == null)
+                return;
+            SetWorking(true);
+            try
+            {
+                await notesManager.SaveMainNote(cBrowser.Document.Body.InnerHtml);
+            }
+            catch (Exception ex)
+            {
+                Program.MyApp.ShowError(translates.IAmSorryTextCannotBeSaved, ex);
+            }
+            finally
+            {
+                SetWorking(false);
+            }
+        }
+
+        private async void SidebarForm_Load(object sender, EventArgs e)
+        {
+            await LoadNote();
+        }
+
+        private void cBrowser_DocumentCompleted(object sender, WebBrowserDocumentCompletedEventArgs e)
+        {
+            cBrowser.Document.Body.SetAttribute("contentEditable", "true");
+        }
+
+        private async void SidebarForm_VisibleChanged(object sender, EventArgs e)
+        {
+            if (!this.Visible && !exiting)
+                await SaveNote();
+        }
+
+        private void SidebarForm_FormClosing(object sender, FormClosingEventArgs e)
+        {
+            if (!exiting && e.CloseReason == CloseReason.UserClosing)
+            {
+                e.Cancel = true;
+                this.Hide();
+            }
+        }
+
+        private void cNotifyIcon_MouseClick(object sender, MouseEventArgs e)
+        {
+            if (e.Button != MouseButtons.Left)
+                return;
+            if (this.Visible)
+                this.Hide();
+            else
+                cMenuNotes_Click(sender, e);
+        }
+
+        private void cMenuNotes_Click(object sender, EventArgs e)
+        {
+            this.Show();
+            this.Activate();
+        }
+
+        private async void cMenuReconnect_Click(object sender, EventArgs e)
+        {
+            if (MessageBox.Show(translates.ReconnectWithDiscard, this.Text, MessageBoxButtons.YesNo) != DialogResult.Yes)
+                return;
+            notesManager.ReloadNotes();
+            await LoadNote();
+        }
+
+        private async void cMenuExit_Click(object sender, EventArgs e)
+        {
+            await SaveNote();
+            exiting = true;
+            this.cNotifyIcon.Visible = false;
+            this.Close();
+        }
+
+        protected override void Dispose(bool disposing)
+        {
+            if (disposing && (components != null))
+            {
+                components.Dispose();
+            }
+            base.Dispose(disposing);
+        }
+
+        private void InitializeComponent()
+        {
+            this.components = new System.ComponentModel.Container();
+            this.cBrowser = new System.Windows.Forms.WebBrowser();
+            this.cNotifyIcon = new System.Windows.Forms.NotifyIcon(this.components);
+            this.cMenu = new System.Windows.Forms.ContextMenuStrip(this.components);
+            this.cMenuNotes = new System.Windows.Forms.ToolStripMenuItem();
+            this.cMenuReconnect = new System.Windows.Forms.ToolStripMenuItem();
+            this.cMenuExit = new System.Windows.Forms.ToolStripMenuItem();
+            this.cMenu.SuspendLayout();
+            this.SuspendLayout();
+            // 
+            // cBrowser
+            // 
+            this.cBrowser.Dock = System.Windows.Forms.DockStyle.Fill;
+            this.cBrowser.Name = "cBrowser";
+            this.cBrowser.TabIndex = 0;
+            this.cBrowser.DocumentCompleted += new System.Windows.Forms.WebBrowserDocumentCompletedEventHandler(this.cBrowser_DocumentCompleted);
+            // 
+            // cNotifyIcon
+            // 
+            this.cNotifyIcon.ContextMenuStrip = this.cMenu;
+            this.cNotifyIcon.Visible = true;
+            this.cNotifyIcon.MouseClick += new System.Windows.Forms.MouseEventHandler(this.cNotifyIcon_MouseClick);
+            // 
+            // cMenu
+            // 
+            this.cMenu.Items.AddRange(new System.Windows.Forms.ToolStripItem[] {
+            this.cMenuNotes,
+            this.cMenuReconnect,
+            this.cMenuExit});
+            this.cMenu.Name = "cMenu";
+            // 
+            // cMenuNotes
+            // 
+            this.cMenuNotes.Name = "cMenuNotes";
+            this.cMenuNotes.Click += new System.EventHandler(this.cMenuNotes_Click);
+            // 
+            // cMenuReconnect
+            // 
+            this.cMenuReconnect.Name = "cMenuReconnect";
+            this.cMenuReconnect.Click += new System.EventHandler(this.cMenuReconnect_Click);
+            // 
+            // cMenuExit
+            // 
+            this.cMenuExit.Name = "cMenuExit";
+            this.cMenuExit.Click += new System.EventHandler(this.cMenuExit_Click);
+            // 
+            // SidebarForm
+            // 
+            this.AutoScaleDimensions = new System.Drawing.SizeF(6F, 13F);
+            this.AutoScaleMode = System.Windows.Forms.AutoScaleMode.Font;
+            this.ClientSize = new System.Drawing.Size(330, 600);
+            this.Controls.Add(this.cBrowser);
+            this.FormBorderStyle = System.Windows.Forms.FormBorderStyle.SizableToolWindow;
+            this.Name = "SidebarForm";
+            this.ShowInTaskbar = false;
+            this.StartPosition = System.Windows.Forms.FormStartPosition.Manual;
+            this.Text = "SidebarForm";
+            this.FormClosing += new System.Windows.Forms.FormClosingEventHandler(this.SidebarForm_FormClosing);
+            this.Load += new System.EventHandler(this.SidebarForm_Load);
+            this.VisibleChanged += new System.EventHandler(this.SidebarForm_VisibleChanged);
+            this.Move += new System.EventHandler(this.KeepDimension);
+            this.Resize += new System.EventHandler(this.KeepDimension);
+            this.cMenu.ResumeLayout(false);
+            this.ResumeLayout(false);
+
+        }
+    }
+}
