@@ -20,6 +20,7 @@ namespace DralaviaNote
         private NotifyIcon cNotifyIcon;
         private ContextMenuStrip cMenu;
         private ToolStripMenuItem cMenuNotes;
+        private ToolStripMenuItem cMenuSettings;
         private ToolStripMenuItem cMenuReconnect;
         private ToolStripMenuItem cMenuExit;
         private System.ComponentModel.IContainer components = null;
@@ -44,6 +45,7 @@ namespace DralaviaNote
             this.Text = Program.MyApp.AppSettings.ApplicationName;
             this.cNotifyIcon.Text = this.Text;
             this.cMenuNotes.Text = translates.Notes;
+            this.cMenuSettings.Text = translates.Settings;
             this.cMenuReconnect.Text = translates.Reconnect;
             this.cMenuExit.Text = translates.Exit;
             this.SetWorking(false);
@@ -121,9 +123,33 @@ namespace DralaviaNote
             }
         }
 
-        private async void SidebarForm_Load(object sender, EventArgs e)
+        /// <summary>
+        /// Shows the settings dialog; after OK the sidebar is placed again and, when a note choice
+        /// changed, what it holds is saved and the newly chosen note is loaded.
+        /// </summary>
+        internal async Task ShowSettings()
+        {
+            string noteGuid = appStorage.NoteGuid;
+            string noteBackupGuid = appStorage.NoteBackupGuid;
+            using (var settings = new SettingsForm(appStorage, evernoteManager))
+            {
+                if (settings.ShowDialog(this) != DialogResult.OK)
+                    return;
+            }
+            PlaceSidebar();
+            if (noteGuid != appStorage.NoteGuid || noteBackupGuid != appStorage.NoteBackupGuid)
+            {
+                await SaveNote();
+                notesManager.ReloadNotes();
+                await LoadNote();
+            }
+        }
+
+        private async void SidebarForm_Shown(object sender, EventArgs e)
         {
             await LoadNote();
+            if (appStorage.IsFirstRun)
+                await ShowSettings();
         }
 
         private void cBrowser_DocumentCompleted(object sender, WebBrowserDocumentCompletedEventArgs e)
@@ -162,6 +188,11 @@ namespace DralaviaNote
             this.Activate();
         }
 
+        private async void cMenuSettings_Click(object sender, EventArgs e)
+        {
+            await ShowSettings();
+        }
+
         private async void cMenuReconnect_Click(object sender, EventArgs e)
         {
             if (MessageBox.Show(translates.ReconnectWithDiscard, this.Text, MessageBoxButtons.YesNo) != DialogResult.Yes)
@@ -194,6 +225,7 @@ namespace DralaviaNote
             this.cNotifyIcon = new System.Windows.Forms.NotifyIcon(this.components);
             this.cMenu = new System.Windows.Forms.ContextMenuStrip(this.components);
             this.cMenuNotes = new System.Windows.Forms.ToolStripMenuItem();
+            this.cMenuSettings = new System.Windows.Forms.ToolStripMenuItem();
             this.cMenuReconnect = new System.Windows.Forms.ToolStripMenuItem();
             this.cMenuExit = new System.Windows.Forms.ToolStripMenuItem();
             this.cMenu.SuspendLayout();
@@ -216,6 +248,7 @@ namespace DralaviaNote
             // 
             this.cMenu.Items.AddRange(new System.Windows.Forms.ToolStripItem[] {
             this.cMenuNotes,
+            this.cMenuSettings,
             this.cMenuReconnect,
             this.cMenuExit});
             this.cMenu.Name = "cMenu";
@@ -224,6 +257,11 @@ namespace DralaviaNote
             // 
             this.cMenuNotes.Name = "cMenuNotes";
             this.cMenuNotes.Click += new System.EventHandler(this.cMenuNotes_Click);
+            // 
+            // cMenuSettings
+            // 
+            this.cMenuSettings.Name = "cMenuSettings";
+            this.cMenuSettings.Click += new System.EventHandler(this.cMenuSettings_Click);
             // 
             // cMenuReconnect
             // 
@@ -247,7 +285,7 @@ namespace DralaviaNote
             this.StartPosition = System.Windows.Forms.FormStartPosition.Manual;
             this.Text = "SidebarForm";
             this.FormClosing += new System.Windows.Forms.FormClosingEventHandler(this.SidebarForm_FormClosing);
-            this.Load += new System.EventHandler(this.SidebarForm_Load);
+            this.Shown += new System.EventHandler(this.SidebarForm_Shown);
             this.VisibleChanged += new System.EventHandler(this.SidebarForm_VisibleChanged);
             this.Move += new System.EventHandler(this.KeepDimension);
             this.Resize += new System.EventHandler(this.KeepDimension);
