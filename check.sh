@@ -14,6 +14,7 @@ dotnet build DralaviaNote.sln -nologo -v q
 packages=$(dotnet nuget locals global-packages -l | sed 's/^global-packages: *//')
 runner="$packages/xunit.runner.console/2.9.3/tools/net48/xunit.console.exe"
 log=$(mktemp)
+export HOME=$(mktemp -d) # the tests keep their settings and notes away from the user's
 set +e
 MONO_IOMAP=all xvfb-run -a -s "-screen 0 1280x800x24" mono "$runner" tests/bin/Debug/net48/DralaviaNote.Tests.dll -noshadow 2>&1 | tee "$log"
 status=${PIPESTATUS[0]}

@@ -111,5 +111,16 @@ namespace DralaviaNote.Tests
             Assert.True(restarted.HotKeyShift);
             Assert.EndsWith("Evernote: GetNote Second", console.ToString().Trim());
         }
+
+        [Fact]
+        public void FormattingButtonsDoNothingWithoutTheBrowsersDocument()
+        {
+            RunSidebar(sidebar =>
+            {
+                foreach (ToolStripItem button in ((ToolStrip)sidebar.Controls.Find("cToolStrip", false)[0]).Items)
+                    button.PerformClick();
+                return Task.CompletedTask;
+            });
+        }
     }
 }

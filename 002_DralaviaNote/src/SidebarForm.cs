@@ -17,6 +17,15 @@ namespace DralaviaNote
         private const string ConsumerSecret = "dralavianote-secret";
 
         private WebBrowser cBrowser;
+        private ToolStrip cToolStrip;
+        private ToolStripButton cBold;
+        private ToolStripButton cItalic;
+        private ToolStripButton cHeader;
+        private ToolStripButton cHr;
+        private ToolStripButton cNumberedList;
+        private ToolStripButton cUnorderedList;
+        private ToolStripButton cTick;
+        private ToolStripButton cRemoveFormating;
         private NotifyIcon cNotifyIcon;
         private ContextMenuStrip cMenu;
         private ToolStripMenuItem cMenuNotes;
@@ -48,6 +57,14 @@ namespace DralaviaNote
             this.cMenuSettings.Text = translates.Settings;
             this.cMenuReconnect.Text = translates.Reconnect;
             this.cMenuExit.Text = translates.Exit;
+            this.cBold.Text = translates.Bold;
+            this.cItalic.Text = translates.Italic;
+            this.cHeader.Text = translates.Header;
+            this.cHr.Text = translates.Hr;
+            this.cNumberedList.Text = translates.NumberedList;
+            this.cUnorderedList.Text = translates.UnorderedList;
+            this.cTick.Text = translates.Tick;
+            this.cRemoveFormating.Text = translates.RemoveFormating;
             this.SetWorking(false);
             this.PlaceSidebar();
         }
@@ -152,6 +169,32 @@ namespace DralaviaNote
                 await ShowSettings();
         }
 
+        /// <summary>
+        /// Runs the button's command, held in its Tag, on the browser's document; Header formats
+        /// the block as h1.
+        /// </summary>
+        private void cFormat_Click(object sender, EventArgs e)
+        {
+            if (cBrowser.Document != null)
+                cBrowser.Document.ExecCommand((string)((ToolStripItem)sender).Tag, false, sender == cHeader ? "<h1>" : null);
+        }
+
+        /// <summary>
+        /// Inserts a checkbox at the caret, then replaces it with the not-editable span that loaded
+        /// checkboxes get.
+        /// </summary>
+        private void cTick_Click(object sender, EventArgs e)
+        {
+            HtmlDocument document = cBrowser.Document;
+            if (document == null)
+                return;
+            string id = Guid.NewGuid().ToString("N");
+            document.ExecCommand("InsertInputCheckbox", false, id);
+            HtmlElement holder = document.CreateElement("span");
+            holder.InnerHtml = EvernoteBrowserConvertor.MakeNotEditable("<input type=checkbox>");
+            ((mshtml.IHTMLDOMNode)document.GetElementById(id).DomElement).replaceNode((mshtml.IHTMLDOMNode)holder.FirstChild.DomElement);
+        }
+
         private void cBrowser_DocumentCompleted(object sender, WebBrowserDocumentCompletedEventArgs e)
         {
             cBrowser.Document.Body.SetAttribute("contentEditable", "true");
@@ -222,12 +265,22 @@ namespace DralaviaNote
         {
             this.components = new System.ComponentModel.Container();
             this.cBrowser = new System.Windows.Forms.WebBrowser();
+            this.cToolStrip = new System.Windows.Forms.ToolStrip();
+            this.cBold = new System.Windows.Forms.ToolStripButton();
+            this.cItalic = new System.Windows.Forms.ToolStripButton();
+            this.cHeader = new System.Windows.Forms.ToolStripButton();
+            this.cHr = new System.Windows.Forms.ToolStripButton();
+            this.cNumberedList = new System.Windows.Forms.ToolStripButton();
+            this.cUnorderedList = new System.Windows.Forms.ToolStripButton();
+            this.cTick = new System.Windows.Forms.ToolStripButton();
+            this.cRemoveFormating = new System.Windows.Forms.ToolStripButton();
             this.cNotifyIcon = new System.Windows.Forms.NotifyIcon(this.components);
             this.cMenu = new System.Windows.Forms.ContextMenuStrip(this.components);
             this.cMenuNotes = new System.Windows.Forms.ToolStripMenuItem();
             this.cMenuSettings = new System.Windows.Forms.ToolStripMenuItem();
             this.cMenuReconnect = new System.Windows.Forms.ToolStripMenuItem();
             this.cMenuExit = new System.Windows.Forms.ToolStripMenuItem();
+            this.cToolStrip.SuspendLayout();
             this.cMenu.SuspendLayout();
             this.SuspendLayout();
             // 
@@ -237,6 +290,76 @@ namespace DralaviaNote
             this.cBrowser.Name = "cBrowser";
             this.cBrowser.TabIndex = 0;
             this.cBrowser.DocumentCompleted += new System.Windows.Forms.WebBrowserDocumentCompletedEventHandler(this.cBrowser_DocumentCompleted);
+            // 
+            // cToolStrip
+            // 
+            this.cToolStrip.Items.AddRange(new System.Windows.Forms.ToolStripItem[] {
+            this.cBold,
+            this.cItalic,
+            this.cHeader,
+            this.cHr,
+            this.cNumberedList,
+            this.cUnorderedList,
+            this.cTick,
+            this.cRemoveFormating});
+            this.cToolStrip.LayoutStyle = System.Windows.Forms.ToolStripLayoutStyle.Flow;
+            this.cToolStrip.Name = "cToolStrip";
+            this.cToolStrip.TabIndex = 1;
+            // 
+            // cBold
+            // 
+            this.cBold.DisplayStyle = System.Windows.Forms.ToolStripItemDisplayStyle.Text;
+            this.cBold.Name = "cBold";
+            this.cBold.Tag = "Bold";
+            this.cBold.Click += new System.EventHandler(this.cFormat_Click);
+            // 
+            // cItalic
+            // 
+            this.cItalic.DisplayStyle = System.Windows.Forms.ToolStripItemDisplayStyle.Text;
+            this.cItalic.Name = "cItalic";
+            this.cItalic.Tag = "Italic";
+            this.cItalic.Click += new System.EventHandler(this.cFormat_Click);
+            // 
+            // cHeader
+            // 
+            this.cHeader.DisplayStyle = System.Windows.Forms.ToolStripItemDisplayStyle.Text;
+            this.cHeader.Name = "cHeader";
+            this.cHeader.Tag = "FormatBlock";
+            this.cHeader.Click += new System.EventHandler(this.cFormat_Click);
+            // 
+            // cHr
+            // 
+            this.cHr.DisplayStyle = System.Windows.Forms.ToolStripItemDisplayStyle.Text;
+            this.cHr.Name = "cHr";
+            this.cHr.Tag = "InsertHorizontalRule";
+            this.cHr.Click += new System.EventHandler(this.cFormat_Click);
+            // 
+            // cNumberedList
+            // 
+            this.cNumberedList.DisplayStyle = System.Windows.Forms.ToolStripItemDisplayStyle.Text;
+            this.cNumberedList.Name = "cNumberedList";
+            this.cNumberedList.Tag = "InsertOrderedList";
+            this.cNumberedList.Click += new System.EventHandler(this.cFormat_Click);
+            // 
+            // cUnorderedList
+            // 
+            this.cUnorderedList.DisplayStyle = System.Windows.Forms.ToolStripItemDisplayStyle.Text;
+            this.cUnorderedList.Name = "cUnorderedList";
+            this.cUnorderedList.Tag = "InsertUnorderedList";
+            this.cUnorderedList.Click += new System.EventHandler(this.cFormat_Click);
+            // 
+            // cTick
+            // 
+            this.cTick.DisplayStyle = System.Windows.Forms.ToolStripItemDisplayStyle.Text;
+            this.cTick.Name = "cTick";
+            this.cTick.Click += new System.EventHandler(this.cTick_Click);
+            // 
+            // cRemoveFormating
+            // 
+            this.cRemoveFormating.DisplayStyle = System.Windows.Forms.ToolStripItemDisplayStyle.Text;
+            this.cRemoveFormating.Name = "cRemoveFormating";
+            this.cRemoveFormating.Tag = "RemoveFormat";
+            this.cRemoveFormating.Click += new System.EventHandler(this.cFormat_Click);
             // 
             // cNotifyIcon
             // 
@@ -279,6 +402,7 @@ namespace DralaviaNote
             this.AutoScaleMode = System.Windows.Forms.AutoScaleMode.Font;
             this.ClientSize = new System.Drawing.Size(330, 600);
             this.Controls.Add(this.cBrowser);
+            this.Controls.Add(this.cToolStrip);
             this.FormBorderStyle = System.Windows.Forms.FormBorderStyle.SizableToolWindow;
             this.Name = "SidebarForm";
             this.ShowInTaskbar = false;
@@ -289,6 +413,8 @@ namespace DralaviaNote
             this.VisibleChanged += new System.EventHandler(this.SidebarForm_VisibleChanged);
             this.Move += new System.EventHandler(this.KeepDimension);
             this.Resize += new System.EventHandler(this.KeepDimension);
+            this.cToolStrip.ResumeLayout(false);
+            this.cToolStrip.PerformLayout();
             this.cMenu.ResumeLayout(false);
             this.ResumeLayout(false);
 
