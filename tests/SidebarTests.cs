@@ -1,9 +1,11 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Threading;
 using System.Threading.Tasks;
 using System.Windows.Forms;
+using TorriNo;
 using TorriNo.Utils.Storages;
 using Xunit;
 
@@ -23,6 +25,7 @@ namespace DralaviaNote.Tests
         {
             Program.MyApp = new MyApplication();
             var unused = registry.IsFirstRun;
+            registry.NoteGuid = "";
             Console.SetOut(console);
         }
 
@@ -32,23 +35,70 @@ namespace DralaviaNote.Tests
             notes.Dispose();
         }
 
-        private void RunSidebar(Func<SidebarForm, Task> job)
+        /// <summary>
+        /// One UI thread for every sidebar, as in the program: Mono posts the continuations of
+        /// every form's awaits to the thread that first ran a message loop.
+        /// </summary>
+        private static readonly Control ui = StartUiThread();
+
+        /// <summary>
+        /// Error reports that the sidebar shows meanwhile are closed, and their texts kept here.
+        /// </summary>
+        private readonly List<string> reports = new List<string>();
+
+        private static Control StartUiThread()
         {
-            Exception error = null;
+            Control control = null;
+            var ready = new ManualResetEventSlim();
             var thread = new Thread(() =>
             {
-                var sidebar = new SidebarForm(new[] { "token", notes.Folder });
-                sidebar.Shown += async (s, e) =>
-                {
-                    try { await job(sidebar); }
-                    catch (Exception ex) { error = ex; }
-                    Application.ExitThread();
-                };
-                Application.Run(sidebar);
+                control = new Control();
+                control.CreateControl();
+                ready.Set();
+                Application.Run();
             });
             thread.IsBackground = true;
             thread.Start();
-            Assert.True(thread.Join(TimeSpan.FromSeconds(60)), "the sidebar did not finish");
+            ready.Wait();
+            return control;
+        }
+
+        /// <summary>
+        /// Starts the sidebar on the stand-in's folder and runs the job once it has started, that
+        /// is once the hotkey, which can't be registered here, is reported.
+        /// </summary>
+        private void RunSidebar(Func<SidebarForm, Task> job)
+        {
+            Exception error = null;
+            var done = new ManualResetEventSlim();
+            ui.BeginInvoke((Action)(() =>
+            {
+                var sidebar = new SidebarForm(new[] { "token", notes.Folder });
+                var reportCloser = new System.Windows.Forms.Timer { Interval = 50, Enabled = true };
+                reportCloser.Tick += (s, e) =>
+                {
+                    foreach (var report in Application.OpenForms.OfType<ExceptionReporter>().ToList())
+                    {
+                        reports.Add(report.Controls.Find("cExceptionTrace", false)[0].Text);
+                        report.Close();
+                    }
+                };
+                sidebar.Shown += async (s, e) =>
+                {
+                    try
+                    {
+                        while (reports.Count == 0)
+                            await Task.Delay(50);
+                        await job(sidebar);
+                    }
+                    catch (Exception ex) { error = ex; }
+                    reportCloser.Dispose();
+                    sidebar.Dispose();
+                    done.Set();
+                };
+                sidebar.Show();
+            }));
+            Assert.True(done.Wait(TimeSpan.FromSeconds(60)), "the sidebar did not finish");
             if (error != null)
                 throw error;
         }
@@ -121,6 +171,18 @@ namespace DralaviaNote.Tests
                     button.PerformClick();
                 return Task.CompletedTask;
             });
+        }
+    
+        [Fact]
+        public void HotKeyThatCannotBeRegisteredIsReportedOnceAndTheSidebarGoesOn()
+        {
+            RunSidebar(async sidebar =>
+            {
+                await Task.Delay(300);
+                Assert.True(sidebar.Visible);
+            });
+            Assert.Single(reports);
+            Assert.StartsWith("Exception: " + Resources.translates.CannotRegisterHotkey, reports[0]);
         }
     }
 }

@@ -37,6 +37,7 @@ namespace DralaviaNote
         private readonly ThisAppStorage appStorage;
         private readonly EvernoteManager evernoteManager;
         private readonly NotesManager notesManager;
+        private readonly GlobalHotKey hotKey = new GlobalHotKey();
         private bool placing = true;
         private bool exiting;
 
@@ -67,6 +68,7 @@ namespace DralaviaNote
             this.cRemoveFormating.Text = translates.RemoveFormating;
             this.SetWorking(false);
             this.PlaceSidebar();
+            this.hotKey.Pressed += new EventHandler(this.ToggleSidebar);
         }
 
         /// <summary>
@@ -167,6 +169,21 @@ namespace DralaviaNote
             await LoadNote();
             if (appStorage.IsFirstRun)
                 await ShowSettings();
+            try
+            {
+                hotKey.Register(this.Handle, GlobalHotKey.Code(appStorage));
+            }
+            catch (Exception ex)
+            {
+                Program.MyApp.ShowError(translates.CannotRegisterHotkey, ex);
+            }
+        }
+
+        protected override void WndProc(ref Message m)
+        {
+            if (m.Msg == GlobalHotKey.WM_HOTKEY)
+                ToggleSidebar(this, EventArgs.Empty);
+            base.WndProc(ref m);
         }
 
         /// <summary>
@@ -217,8 +234,12 @@ namespace DralaviaNote
 
         private void cNotifyIcon_MouseClick(object sender, MouseEventArgs e)
         {
-            if (e.Button != MouseButtons.Left)
-                return;
+            if (e.Button == MouseButtons.Left)
+                ToggleSidebar(sender, e);
+        }
+
+        private void ToggleSidebar(object sender, EventArgs e)
+        {
             if (this.Visible)
                 this.Hide();
             else
@@ -248,6 +269,7 @@ namespace DralaviaNote
         {
             await SaveNote();
             exiting = true;
+            hotKey.Dispose();
             this.cNotifyIcon.Visible = false;
             this.Close();
         }
