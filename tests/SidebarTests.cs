@@ -184,5 +184,20 @@ namespace DralaviaNote.Tests
             Assert.Single(reports);
             Assert.StartsWith("Exception: " + Resources.translates.CannotRegisterHotkey, reports[0]);
         }
+    
+        [Fact]
+        public void ExceptionReporterListsEveryInnerException()
+        {
+            string trace = null;
+            ui.Invoke((Action)(() =>
+            {
+                var error = new Exception("outer", new InvalidOperationException("middle", new ArgumentException("inner")));
+                using (var reporter = new ExceptionReporter(Program.MyApp.AppSettings, error))
+                    trace = reporter.Controls.Find("cExceptionTrace", false)[0].Text;
+            }));
+            Assert.Contains("Exception: outer", trace);
+            Assert.Contains("InvalidOperationException: middle", trace);
+            Assert.Contains("ArgumentException: inner", trace);
+        }
     }
 }
