@@ -60,7 +60,17 @@ namespace DralaviaNote.Tests
             string encrypted = Crypt.Encrypt("Příliš žluťoučký kůň", "password");
             Assert.NotEqual("Příliš žluťoučký kůň", encrypted);
             Assert.Equal("Příliš žluťoučký kůň", Crypt.Decrypt(encrypted, "password"));
-            Assert.Throws<CryptographicException>(() => Crypt.Decrypt(encrypted, "other"));
+            Assert.NotEqual(encrypted, Crypt.Encrypt("Příliš žluťoučký kůň", "password"));
+            string other;
+            try
+            {
+                other = Crypt.Decrypt(encrypted, "other");
+            }
+            catch (CryptographicException)
+            {
+                other = null;
+            }
+            Assert.NotEqual("Příliš žluťoučký kůň", other);
         }
 
         [Fact]

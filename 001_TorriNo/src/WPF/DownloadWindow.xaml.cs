@@ -2,6 +2,7 @@ using System;
 using System.ComponentModel;
 using System.IO;
 using System.Net;
+using System.Threading.Tasks;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Shapes;
@@ -35,6 +36,8 @@ namespace TorriNo.WPF
             client.DownloadFileCompleted += client_DownloadFileCompleted;
             this.url = url;
             var ret = this.ShowDialog();
+            if (ret != true)
+                client.CancelAsync();
             client.DownloadProgressChanged -= client_DownloadProgressChanged;
             client.DownloadFileCompleted -= client_DownloadFileCompleted;
 
@@ -54,7 +57,8 @@ namespace TorriNo.WPF
         private void BaseWindow_Loaded(object sender, RoutedEventArgs e)
         {
             this.targetFile = System.IO.Path.GetTempPath() + Guid.NewGuid() + ".exe";
-            this.client.DownloadFileTaskAsync(url, this.targetFile);
+            var file = this.targetFile;
+            this.client.DownloadFileTaskAsync(url, file).ContinueWith(task => File.Delete(file), TaskContinuationOptions.NotOnRanToCompletion);
         }
     }
 }
