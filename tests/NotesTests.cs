@@ -107,12 +107,12 @@ namespace DralaviaNote.Tests
         public void ConvertorKeepsWhatTheNoteModelKnowsAndDropsTheRest()
         {
             string browser = EvernoteBrowserConvertor.EvernoteToBrowser(
-                "<html><body><hr/><input type=\"checkbox\"><div>see http://a.example/x</div></body></html>");
+                "<html><body><hr/><input type=\"checkbox\"><div>see http://a.example/x or <a href=\"http://b.example/\">http://b.example/</a></div></body></html>");
             Assert.Equal("<div class=hr></div><span contenteditable=\"false\"><input type=checkbox></span>"
-                + "<div>see <a href=\"http://a.example/x\">http://a.example/x</a></div>", browser);
+                + "<div>see <a href=\"http://a.example/x\">http://a.example/x</a> or <a href=\"http://b.example/\">http://b.example/</a></div>", browser);
 
-            string enml = EvernoteBrowserConvertor.BrowserToEvernote(browser + "<H2 class=x>Title</H2><h1>Top</h1><font>kept text</font>&nbsp;");
-            Assert.EndsWith("<body><hr/><en-todo></en-todo><div>see http://a.example/x</div><div>Title</div><h1>Top</h1>kept text</body>", enml);
+            string enml = EvernoteBrowserConvertor.BrowserToEvernote(browser + "<H2 class=x>Title</H2><h1>Top</h1><font>kept&nbsp;text</font>");
+            Assert.EndsWith("<body><hr/><en-todo></en-todo><div>see http://a.example/x or http://b.example/</div><div>Title</div><h1>Top</h1>kept text</body>", enml);
         }
     }
 }

@@ -45,12 +45,12 @@ namespace DralaviaNote
         public int HotKeyKey { get { return int.Parse(storager.GetValue("HotKeyKey", "69")); } set { storager.SetValue("HotKeyKey", value.ToString()); } }
         /// <summary>
         /// The default is a 330 wide strip along the right of the working area at full height. For
-        /// example, a width of 1920 gives X 1590.
+        /// example, a working area from 0 to 1920 gives X 1590.
         /// </summary>
         public System.Drawing.Rectangle GetWindowDimension(System.Windows.Forms.Screen screen) {
             int defaultWidth = 330;
             return new System.Drawing.Rectangle(
-                int.Parse(storager.GetValue("WindowX", (screen.WorkingArea.Width - defaultWidth).ToString())),
+                int.Parse(storager.GetValue("WindowX", (screen.WorkingArea.Right - defaultWidth).ToString())),
                 int.Parse(storager.GetValue("WindowY", screen.WorkingArea.Top.ToString())),
                 int.Parse(storager.GetValue("WindowWidth", defaultWidth.ToString())),
                 int.Parse(storager.GetValue("WindowHeight", screen.WorkingArea.Height.ToString()))

@@ -26,8 +26,8 @@ namespace DralaviaNote.Core
             // class=x>" becomes "<div>".
             bodyHtml = Regex.Replace(bodyHtml, @"(<[^>\s]+)\s[^>]*(/>)", "$1$2", RegexOptions.Singleline); //remove properties
             bodyHtml = Regex.Replace(bodyHtml, @"(<[^>\s]+)\s[^>]*[^/]>", "$1>", RegexOptions.Singleline); //remove properties
-            // Non-breaking space entities are dropped entirely, not turned into spaces.
-            bodyHtml = bodyHtml.Replace("&nbsp;", "");
+            // Non-breaking space entities become plain spaces.
+            bodyHtml = bodyHtml.Replace("&nbsp;", " ");
             // Group 1 is the bare tag name, so "<br/>" and "</br>" both give "br".
             bodyHtml = Regex.Replace(bodyHtml, @"</?([^>/]+)/?>", m => {
                 string tagName = m.Groups[1].Value;
@@ -82,8 +82,8 @@ namespace DralaviaNote.Core
             body = Regex.Replace(body, "<input[^>]+checked[^>]*>", "<checkboxOK>");
             body = Regex.Replace(body, "<input[^>]+checkbox[^>]*>", "<checkboxKO>");
             // Links are only for display. BrowserToEvernote drops a and span tags but keeps their
-            // text.
-            body = Regex.Replace(body, @"https?://[^\s<]+", @"<a href=""$0"">$0</a>");
+            // text. Tags and links already in the note are kept as they are.
+            body = Regex.Replace(body, @"<a\b.*?</a>|<[^>]*>|https?://[^\s<]+", m => m.Value[0] == '<' ? m.Value : "<a href=\"" + m.Value + "\">" + m.Value + "</a>", RegexOptions.Singleline);
             body = body.Replace("<checkboxOK>", MakeNotEditable("<input type=checkbox checked>"));
             body = body.Replace("<checkboxKO>", MakeNotEditable("<input type=checkbox>"));
             return body;
