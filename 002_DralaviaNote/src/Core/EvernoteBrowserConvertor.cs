@@ -14,7 +14,7 @@ namespace DralaviaNote.Core
             // Lowercasing comes first so the body pattern and the tag whitelist below also match
             // tags written in upper case.
             bodyHtml = ConvertTagsToLowerCase(bodyHtml);
-            bodyHtml = System.Text.RegularExpressions.Regex.Replace(bodyHtml, "^.*(<body>.*</body>).*$", "$1", RegexOptions.Singleline);
+            bodyHtml = Regex.Replace(bodyHtml, "^.*(<body>.*</body>).*$", "$1", RegexOptions.Singleline);
             bodyHtml = Regex.Replace(bodyHtml, "(<input.*?)></input>", "$1 />");
             // Checked inputs are replaced before the generic checkbox rule. Otherwise a checked
             // box would also match "checkbox" and lose its state.
@@ -37,8 +37,8 @@ namespace DralaviaNote.Core
 
                 switch (tagName)
                 {
-                    case "en-todoOK": //Checkbox, I need to translate it in?XmL
-                    case "en-todoKO": //Checkbox, I need to translate it in?XmL
+                    case "en-todoOK": //Checkbox, I need to translate it into XML
+                    case "en-todoKO": //Checkbox, I need to translate it into XML
                     case "div":
                     case "hr":
                     case "ol":
