@@ -67,17 +67,17 @@ namespace DralaviaNote.Core
             // search shows up as an AggregateException from prevTask.Result.
             return HandleExceptions(() => {
                 return GetAllNotes().ContinueWith(prevTask => {
-                    var noteRef = prevTask.Result.FirstOrDefault(n => n.NoteRef.Guid == noteGuid);
-                    if (noteRef == null)
+                    var foundNote = prevTask.Result.FirstOrDefault(n => n.NoteRef.Guid == noteGuid);
+                    if (foundNote == null)
                         throw new EvernoteManagerException(String.Format("Note {0} not found", noteGuid));
-                    ToConsole("GetNote " + noteRef.Title);
+                    ToConsole("GetNote " + foundNote.Title);
 
                     EvernoteSDK.ENNote note = null;
                     // At most 5 attempts with a 1 s sleep after each null result, so a missing
                     // note costs about 5 s.
                     int tryCounter = 5;
                     while (note == null && tryCounter > 0) {
-                        note = EvernoteSDK.ENSession.SharedSession.DownloadNote((EvernoteSDK.ENNoteRef)noteRef.NoteRef);
+                        note = EvernoteSDK.ENSession.SharedSession.DownloadNote(foundNote.NoteRef);
                         tryCounter--;
                         if (note == null) {
                             ToConsole("Null :-(. Waiting"); //this may be because there are many requests to get a note. Wait...
@@ -86,7 +86,7 @@ namespace DralaviaNote.Core
                     }
                     if (note == null)
                         throw new EvernoteManagerException(Resources.translates.CannotLoadNote);
-                    return new NoteInfo() { NoteRef = (EvernoteSDK.ENNoteRef)noteRef.NoteRef, Updated = noteRef.Updated, Note = note };
+                    return new NoteInfo() { NoteRef = foundNote.NoteRef, Updated = foundNote.Updated, Note = note };
                 });
             });
         }
