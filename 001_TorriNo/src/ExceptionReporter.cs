@@ -9,7 +9,7 @@ namespace TorriNo
     public class ExceptionReporter : Form
     {
         private TextBox cExceptionTrace;
-        private Button button1;
+        private Button cOK;
         private Label cTitle;
         private System.ComponentModel.IContainer components = null;
 
@@ -29,10 +29,10 @@ namespace TorriNo
                    + "=======================================" + Environment.NewLine;
                 ex = ex.InnerException;
             }
-            this.ActiveControl = button1;
+            this.ActiveControl = cOK;
         }
 
-        private void button1_Click(object sender, EventArgs e)
+        private void cOK_Click(object sender, EventArgs e)
         {
             Close();
         }
@@ -49,7 +49,7 @@ namespace TorriNo
         private void InitializeComponent()
         {
             this.cExceptionTrace = new System.Windows.Forms.TextBox();
-            this.button1 = new System.Windows.Forms.Button();
+            this.cOK = new System.Windows.Forms.Button();
             this.cTitle = new System.Windows.Forms.Label();
             this.SuspendLayout();
             // 
@@ -67,16 +67,16 @@ namespace TorriNo
             this.cExceptionTrace.TabIndex = 0;
             this.cExceptionTrace.WordWrap = false;
             // 
-            // button1
+            // cOK
             // 
-            this.button1.Anchor = ((AnchorStyles)((AnchorStyles.Bottom | AnchorStyles.Right)));
-            this.button1.Location = new System.Drawing.Point(877, 564);
-            this.button1.Name = "button1";
-            this.button1.Size = new System.Drawing.Size(75, 23);
-            this.button1.TabIndex = 1;
-            this.button1.Text = "OK";
-            this.button1.UseVisualStyleBackColor = true;
-            this.button1.Click += new System.EventHandler(this.button1_Click);
+            this.cOK.Anchor = ((AnchorStyles)((AnchorStyles.Bottom | AnchorStyles.Right)));
+            this.cOK.Location = new System.Drawing.Point(877, 564);
+            this.cOK.Name = "cOK";
+            this.cOK.Size = new System.Drawing.Size(75, 23);
+            this.cOK.TabIndex = 1;
+            this.cOK.Text = "OK";
+            this.cOK.UseVisualStyleBackColor = true;
+            this.cOK.Click += new System.EventHandler(this.cOK_Click);
             // 
             // cTitle
             // 
@@ -90,12 +90,12 @@ namespace TorriNo
             // 
             // ExceptionReporter
             // 
-            this.AcceptButton = this.button1;
+            this.AcceptButton = this.cOK;
             this.AutoScaleDimensions = new System.Drawing.SizeF(6F, 13F);
             this.AutoScaleMode = System.Windows.Forms.AutoScaleMode.Font;
             this.ClientSize = new System.Drawing.Size(964, 599);
             this.Controls.Add(this.cTitle);
-            this.Controls.Add(this.button1);
+            this.Controls.Add(this.cOK);
             this.Controls.Add(this.cExceptionTrace);
             this.Name = "ExceptionReporter";
             this.StartPosition = System.Windows.Forms.FormStartPosition.CenterScreen;
