@@ -22,8 +22,8 @@
           var salt = new byte[saltSize];
           RandomNumberGenerator.Create().GetBytes(salt);
           var plainTextBytes = Encoding.UTF8.GetBytes(plainText);
-          var keyAndIV = new Rfc2898DeriveBytes(password, salt, iterations, HashAlgorithmName.SHA256);
-          var keyBytes = keyAndIV.GetBytes(keysize / 8);
+          var keyDerivation = new Rfc2898DeriveBytes(password, salt, iterations, HashAlgorithmName.SHA256);
+          var keyBytes = keyDerivation.GetBytes(keysize / 8);
           var symmetricKey = new RijndaelManaged();
           symmetricKey.Mode = CipherMode.CBC;
           var initVectorBytes = symmetricKey.IV;
@@ -44,8 +44,8 @@
       public static string Decrypt(string cipherText, string password)
       {
           var cipherTextBytes = Convert.FromBase64String(cipherText);
-          var keyAndIV = new Rfc2898DeriveBytes(password, cipherTextBytes.Take(saltSize).ToArray(), iterations, HashAlgorithmName.SHA256);
-          var keyBytes = keyAndIV.GetBytes(keysize / 8);
+          var keyDerivation = new Rfc2898DeriveBytes(password, cipherTextBytes.Take(saltSize).ToArray(), iterations, HashAlgorithmName.SHA256);
+          var keyBytes = keyDerivation.GetBytes(keysize / 8);
           var symmetricKey = new RijndaelManaged();
           symmetricKey.Mode = CipherMode.CBC;
           var initVectorBytes = cipherTextBytes.Skip(saltSize).Take(symmetricKey.BlockSize / 8).ToArray();
