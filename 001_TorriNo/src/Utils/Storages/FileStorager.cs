@@ -18,7 +18,7 @@
               this.storage = XElement.Load(XmlReader.Create(new StringReader(File.ReadAllText(filePath)),
                       new XmlReaderSettings { DtdProcessing = DtdProcessing.Prohibit, XmlResolver = null, IgnoreWhitespace = true }))
                   .Elements()
-                  .ToDictionary(k => k.Name.ToString(), v => v.Value.ToString());
+                  .ToDictionary(k => k.Name.ToString(), v => v.Value);
           }
       }
 
